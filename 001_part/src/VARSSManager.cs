@@ -685,7 +685,7 @@ public class VARSSManager : MonoBehaviour{
 		conitnueButton.SetActive (false);
 		mainCamRef.gameObject.SetActive (false);
 
-		if (ad.adType == VARSSAdData.VARSSADUnitType.room) {
+		if (ad.adType == VARSSAdData.VARSSADUnitType.RoomAD) {
 			FLog("Room AD");
 			roomObj.SetActive (true);
 			normalCamObj.SetActive (true);
