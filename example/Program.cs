@@ -13,7 +13,7 @@ var scene = Scene.Build(args[0], args[1], args[2]);
 Console.WriteLine("scene built; commands: tilt X Y Z, hand left|right, pause, resume, wait S, cursor, mesh on|off, spawn, spawnat X Y Z, despawn, sound N P, ad [reward], continue, state, quit");
 
 var lines = new BlockingCollection<string>();
-Task.Run(() =>
+_ = Task.Run(() =>
 {
     string line;
     while ((line = Console.ReadLine()) != null)

@@ -1,17 +1,13 @@
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class GameTests
 {
-    // The ad server is down for the game's own jobs.
-    static Scene Start() => Scene.Build("http://127.0.0.1:1", "APP", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
-
     [Fact]
     public void FirstStartLevellingTheControllerStartsTheGame()
     {
-        var scene = Start();
+        var scene = Run.Game();
         Player.Run(0.3f);
         Assert.Equal(GameManager.GameState.Menu, GameManager.Instance.State);
         Assert.True(scene.tutorial.activeSelf);

@@ -218,9 +218,10 @@ public class VARSSManager : MonoBehaviour{
 						FLog("This ad is current and ready: " + previousAd.id + string.Empty);
 					} else {
 						FLog("This ad is current and needs downloading: " + previousAd.id + string.Empty);
-						// A current ad whose file is gone is queued here. The later pass checks
-						// ids so it is not queued twice.
-						downloadInfo.Add(previousAd);
+						// A current ad whose file is gone is queued here, as the new session's
+						// object, so that one is flagged downloaded. The later pass checks ids so
+						// it is not queued twice.
+						downloadInfo.Add(Array.Find(currentAdSessionManager.adsInSession, a => a.id == previousAd.id));
 					}
 				}
 			}

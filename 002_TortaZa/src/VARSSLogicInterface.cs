@@ -9,7 +9,9 @@ namespace TortaZa {
 public class VARSSLogicInterface : MonoBehaviour {
 	public delegate void VARSSUpdateCompeted(AdSessionManager data);
 	public VARSSUpdateCompeted VARSSUpdateCompetedDelegate;
+	[SerializeField]
 	private string varssServer = "http://203.0.113.10/API/VARSS/api.php";
+	[SerializeField]
 	private string varssTestServer = "http://203.0.113.10/API/VARSS/testapi.php";
 
 
