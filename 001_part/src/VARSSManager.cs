@@ -552,7 +552,7 @@ public class VARSSManager : MonoBehaviour{
 		// Counted only after the readiness check, so requests made before ads are ready do not
 		// count toward frequency.
 		playRequests = playRequests + 1;
-		bool playAd = false;
+		bool playAd = valueExchange;
 
 
 
