@@ -108,21 +108,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        [SerializeField] bool m_Enabled = true;
-
-        public bool enabled
-        {
-            get => m_Enabled;
-            set
-            {
-                if (value == m_Enabled)
-                    return;
-                m_Enabled = value;
-                if (awoken && gameObject.InScene && gameObject.activeInHierarchy)
-                    Player.Send(this, value ? "OnEnable" : "OnDisable");
-            }
-        }
-
+        public bool enabled = true;
         public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 

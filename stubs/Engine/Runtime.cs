@@ -34,7 +34,7 @@ namespace UnityEngine
 
     public class WaitForEndOfFrame { }
 
-    public enum SystemLanguage { English, French, German, Spanish, Unknown }
+    public enum SystemLanguage { English, Spanish, Unknown }
 
     public static class Application
     {
