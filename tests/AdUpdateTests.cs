@@ -21,7 +21,7 @@ public class AdUpdateTests
         Assert.Equal("video fresh", File.ReadAllText(Path.Combine(data, "fresh.mp4")));
         Assert.Equal("video kept", File.ReadAllText(Path.Combine(data, "kept.mp4")));
         Assert.False(File.Exists(Path.Combine(data, "gone.mp4")));
-        Run.Until(() => File.ReadAllText(Path.Combine(data, "VarssData.dat")).Contains("fresh"));
+        Run.Until(() => File.Exists(Path.Combine(data, "VarssData.dat")) && File.ReadAllText(Path.Combine(data, "VarssData.dat")).Contains("fresh"));
         Assert.Equal(new[] { "fresh", "kept" }, AdSessionManager.CreateFromJSON(File.ReadAllText(Path.Combine(data, "VarssData.dat"))).adsInSession.Select(a => a.id));
 
         scene.Command("ad");
