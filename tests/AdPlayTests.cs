@@ -102,6 +102,21 @@ public class AdPlayTests
     }
 
     [Fact]
+    public void RequestWithNoGameplayCameraFailsAndTheNextIsHeard()
+    {
+        using var server = new AdServer();
+        var scene = Ready(server, 0, 0, AdServer.Ad("any", 100));
+        UnityEngine.Object.Destroy(scene.gameCamera.gameObject);
+        Player.Run(0.05f);
+
+        scene.Command("ad");
+        Assert.Equal(ADPlayStatus.Failed, scene.lastStatus);
+        scene.lastStatus = null;
+        scene.Command("ad");
+        Assert.Equal(ADPlayStatus.Failed, scene.lastStatus);
+    }
+
+    [Fact]
     public void QuitRecordsTheAppRunTime()
     {
         using var server = new AdServer();

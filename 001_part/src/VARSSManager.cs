@@ -643,6 +643,7 @@ public class VARSSManager : MonoBehaviour{
 		if (mainCamRef == null) {
 			//Show Error no ads
 			Debug.LogError("No Gameplay Camera Found");
+			isPlayingAd = false;
 			ADPlayCompletedDelegate.Invoke(ADPlayStatus.Failed);
 			return;
 		}

@@ -76,6 +76,7 @@ public class VARSSLogicInterface : MonoBehaviour {
 			VARSSUpdateCompetedDelegate(currentAdSessionManager);
 		} else {
 			Debug.Log("No Data Found");
+			VARSSUpdateCompetedDelegate(null);
 		}
 	}
 
