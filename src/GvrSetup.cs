@@ -21,13 +21,13 @@ public class GvrSetup : MonoBehaviour
 
 		var gvrRoot = GameObject.Find ("GvrRoot");
 		if (GvrRoot && gvrRoot == null) {
-			gvrRoot = (GameObject)Instantiate (GvrRoot);
+			gvrRoot = Instantiate (GvrRoot);
 		}
 
         GameObject controller = null;
         if (GvrControllerMain != null)
         {
-            controller = (GameObject)Instantiate(GvrControllerMain);
+            controller = Instantiate(GvrControllerMain);
             if (gvrRoot)
             {
                 // The GvrRoot object must carry a GvrMainControllerModel.

@@ -40,7 +40,7 @@ public class LSPool : MonoBehaviour
 				Transform[] _poolItem = new Transform[poolLength [i]];
 
 				for (int q=0; q < poolLength[i]; q++) {
-					var obj = Instantiate (poolItems[i], Vector3.zero, Quaternion.identity) as Transform;
+					var obj = Instantiate (poolItems[i], Vector3.zero, Quaternion.identity);
 					obj.gameObject.SetActive (false);
                     obj.parent = transform;
 					_poolItem [q] = obj;
@@ -61,7 +61,7 @@ public class LSPool : MonoBehaviour
 		
 				for (int q=0; q < audioPoolLength[i]; q++) {
 					// audioSourcePrefab must carry an AudioSource.
-					AudioSource obj = ((Transform)Instantiate (audioSourcePrefab, Vector3.zero, Quaternion.identity)).GetComponent<AudioSource>();
+					AudioSource obj = Instantiate (audioSourcePrefab, Vector3.zero, Quaternion.identity).GetComponent<AudioSource>();
 				
 					obj.clip = audioPoolItems [i];
 					obj.gameObject.SetActive (false);
@@ -100,7 +100,7 @@ public class LSPool : MonoBehaviour
 		// This copy is not added to the pool array, so Spawn never reuses it, even after Despawn.
 		Debug.LogError (obj.name + " !!!!Item not found or not enough of the item, trying to Instantiate");
 
-		Transform acObj = Instantiate (obj, pos, rot) as Transform;
+		Transform acObj = Instantiate (obj, pos, rot);
         if ( acObj != null) 
 		{
 			acObj.parent = parent;
@@ -143,7 +143,7 @@ public class LSPool : MonoBehaviour
 		Debug.LogError (obj.name + " !!!!Item not found or not enough of the item, trying to Instantiate");
 
 		// The fallback copy takes the parent's world position and rotation.
-		Transform acObj = Instantiate (obj, parent.position, parent.rotation) as Transform;
+		Transform acObj = Instantiate (obj, parent.position, parent.rotation);
 
 		if (acObj != null) {
 			acObj.parent = parent;

@@ -625,7 +625,7 @@ public class VARSSManager : MonoBehaviour{
 			// The int overload excludes the upper bound, so randomIndex is 0–99, matching the
 			// table size.
 			int randomIndex = UnityEngine.Random.Range(0, adDisplayMixedIndex.Length);
-			indexAdToPlay = (int)(adDisplayMixedIndex[randomIndex]);
+			indexAdToPlay = adDisplayMixedIndex[randomIndex];
 			adToPlay = activeAdUnits[indexAdToPlay];
 		}
 		varssInterface.RecordAdPlay(adToPlay.id);
@@ -732,8 +732,8 @@ public class VARSSManager : MonoBehaviour{
 				stereoLeftVideoScreen.gameObject.SetActive(true);
 				stereoLeftVideoScreen.Play();
 
-				stereoLeftVideoScreen.gameObject.transform.localScale = new Vector3((float)screenwidth,(float)stereoLeftVideoScreen.gameObject.transform.localScale.y,(float)stereoLeftVideoScreen.gameObject.transform.localScale.z);
-				stereoRightVideoScreen.gameObject.transform.localScale = new Vector3((float)screenwidth,(float)stereoRightVideoScreen.gameObject.transform.localScale.y,(float)stereoRightVideoScreen.gameObject.transform.localScale.z);
+				stereoLeftVideoScreen.gameObject.transform.localScale = new Vector3(screenwidth,stereoLeftVideoScreen.gameObject.transform.localScale.y,stereoLeftVideoScreen.gameObject.transform.localScale.z);
+				stereoRightVideoScreen.gameObject.transform.localScale = new Vector3(screenwidth,stereoRightVideoScreen.gameObject.transform.localScale.y,stereoRightVideoScreen.gameObject.transform.localScale.z);
 
 
 				stereoRightVideoScreen.SetActive(true);
@@ -764,7 +764,7 @@ public class VARSSManager : MonoBehaviour{
 				if (ad.aspectRatio > 0) {
 					screenwidth = 16.83888f * (ad.aspectRatio / 2.4f);
 				}
-				normalVideoScreen.gameObject.transform.localScale = new Vector3((float)screenwidth,(float)normalVideoScreen.gameObject.transform.localScale.y,(float)normalVideoScreen.gameObject.transform.localScale.z);
+				normalVideoScreen.gameObject.transform.localScale = new Vector3(screenwidth,normalVideoScreen.gameObject.transform.localScale.y,normalVideoScreen.gameObject.transform.localScale.z);
 				normalVideoScreen.m_strFileName = ad.GetVarssFileLocation();
 				normalVideoScreen.Stop();
 				normalVideoScreen.gameObject.SetActive(true);
