@@ -130,11 +130,8 @@ public class GvrMainControllerModel : MonoBehaviour
 		/// for clamping turning
 		float angleFlat = Vector3.Angle(-referenceRotation.right * tiltDirection, forwardFlat);
 
-		Vector3 crossFlat = Vector3.zero;
-		Vector3 cross = Vector3.zero;
-
-		crossFlat = Vector3.Cross(-referenceRotation.right * tiltDirection, forwardFlat);
-		cross = Vector3.Cross(-referenceRotation.right * tiltDirection, rotationWatcher.forward);
+		Vector3 crossFlat = Vector3.Cross(-referenceRotation.right * tiltDirection, forwardFlat);
+		Vector3 cross = Vector3.Cross(-referenceRotation.right * tiltDirection, rotationWatcher.forward);
 
 		if (debugText) {
 			debugText.text = angleFlat.ToString ("N0");
