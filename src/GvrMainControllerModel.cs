@@ -55,7 +55,7 @@ public class GvrMainControllerModel : MonoBehaviour
 	public static float SteerValueWithZ ()
 	{
 		if (instance == null) {
-			Debug.LogError ("Attempting to get the GVR steer value with no GVRSteerController in scene!");
+			Debug.LogError ("Attempting to get the GVR steer value with no GvrMainControllerModel in scene!");
 			return 0;
 		}
 

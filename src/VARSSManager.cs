@@ -187,10 +187,10 @@ public class VARSSManager : MonoBehaviour{
 		List<VARSSAdData> downloadInfo = new List<VARSSAdData>();
 		List<VARSSAdData> deleteInfo = new List<VARSSAdData>();
 
-		string fileUrl = GetVarssPathLocation() + "VarssData.dat";
+		string dataFile = GetVarssPathLocation() + "VarssData.dat";
 		//1. Parse previous file and find what should be downloaded vs deleted
-		if (File.Exists(fileUrl)) {
-			string previous = File.ReadAllText(fileUrl);
+		if (File.Exists(dataFile)) {
+			string previous = File.ReadAllText(dataFile);
 			previousAdSession = AdSessionManager.CreateFromJSON(
 				previous
 			);
@@ -201,8 +201,8 @@ public class VARSSManager : MonoBehaviour{
 				bool shouldTag = true;
 
 				if (currentAdSessionManager != null) {
-					foreach ( var currAdd in currentAdSessionManager.adsInSession) {
-						if (currAdd.id == previousAd.id) {
+					foreach ( var currentAd in currentAdSessionManager.adsInSession) {
+						if (currentAd.id == previousAd.id) {
 							shouldTag = false;
 							break;
 						}
@@ -853,8 +853,8 @@ public class VARSSManager : MonoBehaviour{
 		FLog("END AD");
 		var adToPlay = activeAdUnits[indexAdToPlay];
 		// Play time is reported in whole seconds, truncated.
-		TimeSpan endTime = DateTime.Now - startTime;
-		varssInterface.RecordAdEnd(adToPlay.id,(int)endTime.TotalSeconds);
+		TimeSpan timeInAd = DateTime.Now - startTime;
+		varssInterface.RecordAdEnd(adToPlay.id,(int)timeInAd.TotalSeconds);
 		varssInterface.RecordImpression (true);
 		StartCoroutine (ProcessAdEnd ());
 	}
